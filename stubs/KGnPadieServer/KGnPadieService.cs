@@ -68,7 +68,7 @@ namespace KGnPadieServer
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("ProgramLogin", pDataIN);
+            Call("ProgramLogin", (object)pDataIN);
             string login = pDataIN != null && pDataIN.Length > 0 ? Text(pDataIN[0]) : "";
             if (login == "" || login == "null")
             {
@@ -139,7 +139,7 @@ namespace KGnPadieServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Call("Generic", pDataIN);
+            Call("Generic", (object)pDataIN);
             pDataOUT = pDataIN.Reverse().ToArray();
             return pDataIN.Length;
         }
@@ -164,19 +164,19 @@ namespace KGnPadieServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Call("GenerarRMT", pDataIN);
+            Call("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Call("AsignaEmpresa", pDataIN);
+            Call("AsignaEmpresa", (object)pDataIN);
             empresa = Text(pDataIN);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Call("EjecutarSQL", pDataIN);
+            Call("EjecutarSQL", (object)pDataIN);
             string sql = pDataIN.Length > 0 ? Text(pDataIN[0]) : "";
             pDataOUT = new object[0];
             if (sql == "" || sql == "null")
