@@ -13,6 +13,7 @@ namespace KGnPadieTests
     /// <summary>Drives KGnPadie as the COM client does, against the stand-in server on a free loopback port.</summary>
     public class KGnPadieTests : IDisposable
     {
+        static readonly string[] Providers = { "clientes", "pedidos" };
         readonly int port;
         ServiceHost host;
         readonly KGnPadie padie = new KGnPadie();
@@ -23,7 +24,7 @@ namespace KGnPadieTests
             listener.Start();
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            host = KGnPadieService.Open(port, "clientes", "pedidos");
+            host = KGnPadieService.Open(port, Providers);
             padie.Set_Appserver("localhost", port.ToString());
         }
 
@@ -33,16 +34,11 @@ namespace KGnPadieTests
             host.Close();
         }
 
-        int Login(string user, out object dataOut, out string error)
-        {
-            return padie.ProgramLogin(new object[] { user, "clave" }, out dataOut, out error);
-        }
-
         void Login()
         {
             object dataOut;
             string error;
-            Assert.Equal(0, Login("ana", out dataOut, out error));
+            Assert.Equal(0, padie.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
         }
 
         [Fact]
@@ -50,7 +46,7 @@ namespace KGnPadieTests
         {
             object dataOut;
             string error;
-            Assert.Equal(0, Login("ana", out dataOut, out error));
+            Assert.Equal(0, padie.ProgramLogin(new object[] { "ana", "clave" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana" }, (object[])dataOut);
 
             KGnPadie other = new KGnPadie();
@@ -169,7 +165,7 @@ namespace KGnPadieTests
         void RestartServer()
         {
             host.Close();
-            host = KGnPadieService.Open(port, "clientes", "pedidos");
+            host = KGnPadieService.Open(port, Providers);
         }
 
         [Fact]
