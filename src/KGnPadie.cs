@@ -62,13 +62,15 @@ namespace KGnPadieBD
                 throw new COMException(g_Txterror);
         }
         /// <summary>
-        /// Replaces the channel without closing the previous one; the two values are passed to
+        /// Replaces the channel, aborting the previous one; the two values are passed to
         /// ServiceWrapper as they stand and kept for reconnection.
         /// </summary>
         public void Set_Appserver(String valueA, String valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             com = new ServiceWrapper<ServiceReference.IKGnPadieWCF>(valueA, valueB).Channel;
         }
 
@@ -110,15 +112,12 @@ namespace KGnPadieBD
                 }
                 return AS_ApplyUpdatesResult;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException time)
             {
+                // The server may already have applied the delta, so it is not sent again: the
+                // channel is rebuilt and the timeout is raised.
                 InicializaServer();
-                AS_ApplyUpdatesResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (AS_ApplyUpdatesResult == null)
-                {
-                    return System.DBNull.Value;
-                }
-                return AS_ApplyUpdatesResult;
+                throw new COMException(time.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -353,18 +352,17 @@ namespace KGnPadieBD
             catch (System.ServiceModel.CommunicationException ce)
             {
                 // Connection and timeout errors here are not raised: the caller gets return value
-                // 0, an out value of 0 and the exception text. InicializaServer treats only 1 as
-                // failure, so a reconnect whose login cannot reach the server goes on to the retry
-                // call.
+                // 1, an out value of 0 and the exception text, so InicializaServer raises them as a
+                // failed login.
                 p_data_out = 0;
                 p_txtError = ce.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException te)
             {
                 p_data_out = 0;
                 p_txtError = te.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {
@@ -562,14 +560,12 @@ namespace KGnPadieBD
                 pDataOUT = objDataOUT;
                 return res;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException te)
             {
+                // The server may still complete the statement, so it is not run again: the
+                // channel is rebuilt and the timeout is raised.
                 InicializaServer();
-                object[] objDataIN = (object[])pDataIN;
-                object[] objDataOUT;
-                int res = com.EjecutarSQL(objDataIN, out objDataOUT, out pStError);
-                pDataOUT = objDataOUT;
-                return res;
+                throw new COMException(te.GetType().FullName + "  " + Message);
             }
             catch (System.Exception ex)
             {

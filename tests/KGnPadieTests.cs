@@ -169,7 +169,7 @@ namespace KGnPadieTests
         }
 
         [Fact]
-        public void LostConnection_RetriedCallsReconnectAndLogInAgain_GenericDoesNot()
+        public void LostConnection_RetriedCallsReconnectAndLogInAgain_UpdatesAndSqlAreNotSentTwice_GenericDoesNot()
         {
             Login();
             RestartServer();
@@ -180,8 +180,14 @@ namespace KGnPadieTests
                 padie.AS_GetRecords("clientes", -1, out recsOut, 0, "q", ref param, ref ownerData));
 
             RestartServer();
+            int errorCount;
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
+                Assert.Throws<COMException>(() => padie.AS_ApplyUpdates("clientes", "delta", 10, out errorCount, ref ownerData)).Message);
+            RestartServer();
             object dataOut;
             string error;
+            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente",
+                Assert.Throws<COMException>(() => padie.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error)).Message);
             Assert.Equal(0, padie.EjecutarSQL(new object[] { "select 2" }, out dataOut, out error));
             Assert.Equal(new object[] { "ana ejecuto select 2 con {}" }, (object[])dataOut);
 
