@@ -9,7 +9,7 @@ namespace KGnPadieBD
     [ComVisible(true)]
     public interface IKGnPadie
     {
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String server, String port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -39,8 +39,8 @@ namespace KGnPadieBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
         public KGnPadie()
         {
 
@@ -53,7 +53,7 @@ namespace KGnPadieBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             int resp_login;
             // ProgramLogin also rewrites g_data_in with the same object, so the stored login input
             // stays the one from the first login.
@@ -62,16 +62,16 @@ namespace KGnPadieBD
                 throw new COMException(g_Txterror);
         }
         /// <summary>
-        /// Replaces the channel, aborting the previous one; the two values are passed to
+        /// Replaces the channel, aborting the previous one; server and port are passed to
         /// ServiceWrapper as they stand and kept for reconnection.
         /// </summary>
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String server, String port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
             if (com != null)
                 ((System.ServiceModel.IClientChannel)com).Abort();
-            com = new ServiceWrapper<ServiceReference.IKGnPadieWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<ServiceReference.IKGnPadieWCF>(server, port).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
