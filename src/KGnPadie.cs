@@ -490,8 +490,7 @@ namespace KGnPadieBD
             try
             {
                 object[] objDataIN = (object[])pDataIN;
-                int pRespuesta= com.GenerarRMT(objDataIN);
-                return pRespuesta;
+                return com.GenerarRMT(objDataIN);
             }
             catch (System.ServiceModel.FaultException fe)
             {
@@ -515,7 +514,7 @@ namespace KGnPadieBD
             try
             {
                 object[] objDataIN = (object[])pDataIN;
-                    com.AsignaEmpresa(objDataIN);
+                com.AsignaEmpresa(objDataIN);
             }
             catch (System.ServiceModel.FaultException fe)
             {
